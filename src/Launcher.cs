@@ -155,7 +155,13 @@ public class Launcher : MonoBehaviour
         UnityWebRequest download = UnityWebRequest.Get(Download_Url);
         string savePath = Path.Combine(Temp_Path, "RizzMaker-Test.zip");
         download.downloadHandler = new DownloadHandlerFile(savePath);
-        yield return download.SendWebRequest();
+        UnityWebRequestAsyncOperation operation = download.SendWebRequest();
+        while (!operation.isDone)
+        {
+            Progress_Bar.value = download.downloadProgress * 100;
+            yield return null;
+        }
+        Progress_Bar.value = download.downloadProgress * 100;
         ZipFile.ExtractToDirectory(Temp_Path + "/RizzMaker-Test.zip", Temp_Path);
 
         string programPath = Temp_Path + "/RizzMaker-Test";

@@ -1,13 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 public class LauncherTests
 {
+    static byte[] Script = "#!/bin/sh\ntouch \"$0.ran\"\n"u8.ToArray();
     Dictionary<string, byte[]> files = new Dictionary<string, byte[]>();
     StringWriter output = new StringWriter();
     string url;
@@ -40,6 +43,22 @@ public class LauncherTests
         DateTime end = DateTime.Now.AddSeconds(10);
         Application.Run(() => running(launcher) && DateTime.Now < end);
         return launcher;
+    }
+
+    static byte[] Zip(params (string Name, byte[] Data)[] entries)
+    {
+        MemoryStream stream = new MemoryStream();
+        using (ZipArchive zip = new ZipArchive(stream, ZipArchiveMode.Create))
+        {
+            foreach ((string name, byte[] data) in entries)
+            {
+                ZipArchiveEntry entry = zip.CreateEntry(name);
+                entry.ExternalAttributes = 0x1ED << 16;
+                using Stream file = entry.Open();
+                file.Write(data);
+            }
+        }
+        return stream.ToArray();
     }
 
     static string Saved()
@@ -84,5 +103,36 @@ public class LauncherTests
             return false;
         });
         Assert.Contains("Open w\nOpen n1\nOpen n2\nOpen s1\nOpen s2\nOpen s3\n", output.ToString());
+    }
+
+    [Fact]
+    public void UpdateDownloadsThenInstallsAtNextStart()
+    {
+        files["/v"] = "0.0.2"u8.ToArray();
+        files["/zip"] = Zip(("RizzMaker-Test/RMLauncher.bat", Script), ("RizzMaker-Test/UnityDll.zip", Zip(("dll", Script))),
+            ("RizzMaker-Test/RizzMakerProgram_Data/sharedassets0.assets.resS.zip", Zip(("res", Script))), ("RizzMaker-Test/a/b/c", Script));
+        ZipFile.ExtractToDirectory(new MemoryStream(Zip(("DeleteFiles.bat", Script))), ".");
+        Launcher launcher = Start(l =>
+        {
+            if (l.New_Version.activeSelf && !l.Loading.gameObject.activeSelf)
+            {
+                l.StartDownload();
+            }
+            return true;
+        });
+        Assert.Equal(100, launcher.Progress_Bar.value);
+        Assert.True(File.Exists("temp/RizzMaker-Test/dll") && File.Exists("temp/RizzMaker-Test/RizzMakerProgram_Data/res"));
+        Assert.Equal(new[] { "temp/RizzMaker-Test.zip" }, Directory.GetFiles("temp", "*.zip", SearchOption.AllDirectories));
+        Assert.Equal("0.0.2 True " + Directory.GetCurrentDirectory(), Saved());
+        Assert.True(SpinWait.SpinUntil(() => File.Exists("DeleteFiles.bat.ran"), 5000));
+
+        Start(l => true);
+        Assert.True(File.Exists("dll") && File.Exists("RizzMakerProgram_Data/res") && File.Exists("a/b/c"));
+        Assert.Equal("0.0.2 False " + Directory.GetCurrentDirectory(), Saved());
+        Assert.True(SpinWait.SpinUntil(() => File.Exists("RMLauncher.bat.ran"), 5000));
+
+        launcher = Start(l => !l.Button_Games.activeSelf);
+        Assert.True(launcher.Button_Games.activeSelf);
+        Assert.False(Directory.Exists("temp"));
     }
 }
