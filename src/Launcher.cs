@@ -118,12 +118,12 @@ public class Launcher : MonoBehaviour
     }
     IEnumerator CheckVersion()
     {
-        UnityWebRequest versionRequest = UnityWebRequest.Get(Version_Url);
+        using UnityWebRequest versionRequest = UnityWebRequest.Get(Version_Url);
         yield return versionRequest.SendWebRequest();
 
 
         Latest_Version = versionRequest.downloadHandler.text.Trim();
-        if (Latest_Version != _player.Version_Launcher)
+        if (versionRequest.error == null && Latest_Version != _player.Version_Launcher)
         {
             New_Version.SetActive(true);
             Start_Loading = true;
@@ -152,7 +152,7 @@ public class Launcher : MonoBehaviour
         _player.Version_Launcher = Latest_Version;
 
         Directory.CreateDirectory(Temp_Path);
-        UnityWebRequest download = UnityWebRequest.Get(Download_Url);
+        using UnityWebRequest download = UnityWebRequest.Get(Download_Url);
         string savePath = Path.Combine(Temp_Path, "RizzMaker-Test.zip");
         download.downloadHandler = new DownloadHandlerFile(savePath);
         UnityWebRequestAsyncOperation operation = download.SendWebRequest();
@@ -162,6 +162,12 @@ public class Launcher : MonoBehaviour
             yield return null;
         }
         Progress_Bar.value = download.downloadProgress * 100;
+        if (download.error != null)
+        {
+            Loading.gameObject.SetActive(false);
+            _player.LoadPlayer();
+            yield break;
+        }
         ZipFile.ExtractToDirectory(Temp_Path + "/RizzMaker-Test.zip", Temp_Path);
 
         string programPath = Temp_Path + "/RizzMaker-Test";

@@ -14,7 +14,7 @@ public class Player : MonoBehaviour
     {
         _launcher = Target.GetComponent<Launcher>();
         string path0 = "C:/Users/Public/RizzMaker";
-        if (!Directory.Exists(path0))
+        if (!File.Exists(path0 + "/player.rzz"))
         {
             Directory.CreateDirectory(path0);
             Version_Launcher = "0.0.1";

@@ -164,21 +164,23 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static HttpClient client = new HttpClient();
         string url;
         long received, length;
         public DownloadHandler downloadHandler = new DownloadHandler();
+        public string error;
         public float downloadProgress => length > 0 ? (float)received / length : 0;
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest { url = uri };
 
-        public UnityWebRequestAsyncOperation SendWebRequest() => new UnityWebRequestAsyncOperation { task = Task.Run(Receive) };
+        public UnityWebRequestAsyncOperation SendWebRequest() => new UnityWebRequestAsyncOperation { task = Task.Run(Receive).ContinueWith(t => error = t.IsCanceled ? "Request timeout" : t.Exception?.Message) };
 
         async Task Receive()
         {
             using HttpResponseMessage response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead);
+            response.EnsureSuccessStatusCode();
             length = response.Content.Headers.ContentLength ?? 0;
             using Stream body = await response.Content.ReadAsStreamAsync();
             using Stream output = downloadHandler.Open();
@@ -189,6 +191,10 @@ namespace UnityEngine.Networking
                 await output.WriteAsync(buffer.AsMemory(0, count));
                 received += count;
             }
+        }
+
+        public void Dispose()
+        {
         }
     }
 
