@@ -48,7 +48,7 @@ public class Launcher : MonoBehaviour
     }
     public void AfterStart()
     {
-        StartCoroutine(ControlVerrsion());
+        StartCoroutine(ControlVersion());
     }
     // Update is called once per frame
     void Update()
@@ -70,7 +70,7 @@ public class Launcher : MonoBehaviour
         Launcher_Version.text = _player.Version_Launcher;
     }
 
-    IEnumerator ControlVerrsion()
+    IEnumerator ControlVersion()
     {
         yield return new WaitForSeconds(0.1f);
 
