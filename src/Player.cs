@@ -13,10 +13,10 @@ public class Player : MonoBehaviour
     void Start()
     {
         _launcher = Target.GetComponent<Launcher>();
-        string path0 = "C:/Users/Public/RizzMaker";
-        if (!File.Exists(path0 + "/player.rzz"))
+        string saveFolder = "C:/Users/Public/RizzMaker";
+        if (!File.Exists(saveFolder + "/player.rzz"))
         {
-            Directory.CreateDirectory(path0);
+            Directory.CreateDirectory(saveFolder);
             Version_Launcher = "0.0.1";
             New_Launcher = false;
             SavePlayer();
